@@ -58,12 +58,8 @@ public class BibleMemory : MonoBehaviour {
 
 	public void Pieces(Level level) {
 
-		SwitchGame (true);
-
-
-		// The puzzle is enabled before its size is set, so whatever the puzzle does on Enable sees
-		// the previous size.
 		memoryPuzzle.size = new Vector2(level.Rows,level.Cols);
+		SwitchGame (true);
 	}
 
 	public void Restart() {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
+using Assets.Scripts;
 using Assets.Scripts.Game;
 
 public class Configuration : MonoBehaviour
@@ -33,6 +34,10 @@ public class Configuration : MonoBehaviour
             string json = r.ReadToEnd();
             config = Config.FromJson(json);
         }
+        // The REST client on this object talks to the configured service.
+        RestClient restClient = GetComponent<RestClient>();
+        restClient.apiUrl = config.api_url;
+        restClient.apiToken = config.api_key;
     }
 
     // Update is called once per frame

@@ -56,4 +56,51 @@ namespace Assets.Scripts.Api
         public List<PlayerData> app_data;
         public List<ScoreRequest> scores;
     }
+
+    /// <summary>
+    /// Marks the payloads that the service returns.
+    /// </summary>
+    public interface IResponse
+    {
+    }
+
+    /// <summary>
+    /// Reply to login and registration: the session token and the account.
+    /// </summary>
+    [System.Serializable]
+    public class LoginResponse : IResponse
+    {
+        public string token;
+        public User user;
+    }
+
+    [System.Serializable]
+    public class LogoutResponse : IResponse
+    {
+    }
+
+    [System.Serializable]
+    public class AddScoreResponse : IResponse
+    {
+    }
+
+    /// <summary>
+    /// The rank list, highest points first.
+    /// </summary>
+    [System.Serializable]
+    public class RankScoreResponse : IResponse
+    {
+        public List<RankScore> scores;
+    }
+
+    /// <summary>
+    /// A row of the rank list; Game/Score has only properties, which JsonUtility can't fill.
+    /// </summary>
+    [System.Serializable]
+    public class RankScore
+    {
+        public string uid;
+        public string username;
+        public int points;
+    }
 }
