@@ -147,10 +147,15 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Kept in PlayerPrefs.json under persistentDataPath, so that it outlives a restart.
+    /// Kept in PlayerPrefs.json under persistentDataPath, so that it outlives a restart; the file is
+    /// read once per data folder and written on each change.
     /// </summary>
     public static class PlayerPrefs
     {
+        private static Dictionary<string, string> prefs;
+        // Host.Reset clears it, so that a new start reads the file again.
+        internal static string readFrom;
+
         private static string FilePath
         {
             get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); }
@@ -158,19 +163,26 @@ namespace UnityEngine
 
         private static Dictionary<string, string> Read()
         {
-            return File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
+            if (readFrom != FilePath)
+            {
+                readFrom = FilePath;
+                prefs = File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
+            }
+            return prefs;
         }
 
-        private static void Write(Dictionary<string, string> prefs)
+        private static void Write(Dictionary<string, string> changed)
         {
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(prefs));
+            readFrom = FilePath;
+            prefs = changed;
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(changed));
         }
 
         public static void SetString(string key, string value)
         {
-            Dictionary<string, string> prefs = Read();
-            prefs[key] = value;
-            Write(prefs);
+            Dictionary<string, string> changed = Read();
+            changed[key] = value;
+            Write(changed);
         }
 
         public static string GetString(string key)

@@ -51,6 +51,7 @@ namespace UnityEngine
             MouseDown = false;
             Directory.CreateDirectory(dataPath);
             Application.persistentDataPath = dataPath;
+            PlayerPrefs.readFrom = null;
             EventSystem.current = new EventSystem();
         }
 
