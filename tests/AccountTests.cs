@@ -49,14 +49,14 @@ namespace Tests
         {
             using (Play play = new Play(port, level: 1, points: 50))
             {
-                string screen = Register(play, "ann", "ann@mail.example");
-                Assert.Contains("Player/Panel/LoggedInCanvas/LoggedInText: Welcome ann", screen);
-                Assert.Contains("Rank/Panel/ListText: 1. ann 50", Rank(play));
+                string screen = Register(play, "Zoë", "ann@mail.example");
+                Assert.Contains("Player/Panel/LoggedInCanvas/LoggedInText: Welcome Zoë", screen);
+                Assert.Contains("Rank/Panel/ListText: 1. Zoë 50", Rank(play));
             }
             using (Play play = new Play(port))
             {
                 const string taken = "RegisterTextStatus: Username or email is already taken or email is invalid.";
-                Assert.Contains(taken, Register(play, "ann", "other@mail.example"));
+                Assert.Contains(taken, Register(play, "Zoë", "other@mail.example"));
                 Assert.Contains(taken, Register(play, "bob", "bob.mail.example"));
             }
         }

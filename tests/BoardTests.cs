@@ -83,7 +83,7 @@ namespace Tests
             using (Play play = new Play())
             {
                 Assert.Contains("Menu/Points: 28", play.Do("click 1", "wait 25", "click FrameNext", "click FrameNext", "click FrameNext", "show"));
-                Assert.Contains("Menu/Points: 38", play.Do("click MenuButton", "click 1", "wait 30", "click FrameNext", "click FrameNext", "click FrameNext", "show"));
+                Assert.Contains("Menu/Points: 10", play.Do("click MenuButton", "click 1", "wait 30", "click FrameNext", "click FrameNext", "click FrameNext", "show"));
             }
         }
     }

@@ -59,6 +59,13 @@ namespace Tests
                 screen = play.Show();
                 Assert.Contains("Menu/Points: " + points, screen);
                 Assert.DoesNotContain("Menu/2: locked", screen);
+
+                // Solved again, the level's new result replaces its first one in the total.
+                play.Do("click 1", "click FrameExit");
+                play.Solve();
+                screen = play.Do("wait 0.1", "show");
+                points = screen.Split('\n').Single(line => line.StartsWith("LevelFinished/Panel/TextResult:")).Split("points: ")[1].Trim();
+                Assert.Contains("Menu/Points: " + points, screen);
             }
         }
 

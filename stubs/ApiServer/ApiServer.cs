@@ -161,12 +161,12 @@ namespace ApiServer
                 case "GET /user":
                     return Ok("User profile.", UserJson(user), out code);
                 case "POST /user/score":
-                    user.Scores.Add(CleanScore(Parse(body)));
+                    AddScore(user, CleanScore(Parse(body)));
                     return Ok("Score added.", new JsonObject(), out code);
                 case "PUT /user/score":
                     List<JsonObject> scores = List(Parse(body), "scores").Select(CleanScore).ToList();
                     user.Scores.Clear();
-                    scores.ForEach(score => user.Scores.Add(score));
+                    scores.ForEach(score => AddScore(user, score));
                     return Ok("Scores synced.", new JsonObject(), out code);
                 default:
                     return Ok("Player data set.", SetData(user, Parse(body)), out code);
@@ -191,7 +191,7 @@ namespace ApiServer
             };
             accounts.Add(user);
             appData.ForEach(entry => SetData(user, entry));
-            scores.ForEach(score => user.Scores.Add(score));
+            scores.ForEach(score => AddScore(user, score));
             user.Modified = now;
             return NewToken(user, "User registered.", out code);
         }
@@ -208,7 +208,7 @@ namespace ApiServer
                 return Fail("Username/password invalid.", 401, out code);
             }
             List<JsonObject> scores = List(request, "scores").Select(CleanScore).ToList();
-            scores.ForEach(score => user.Scores.Add(score));
+            scores.ForEach(score => AddScore(user, score));
             foreach (JsonObject entry in List(request, "app_data"))
             {
                 if (Text(entry, "name") == "current_level")
@@ -277,6 +277,22 @@ namespace ApiServer
                 ["score"] = score["score"] == null ? 0 : (int)score["score"],
                 ["game_data"] = Text(score, "game_data")
             };
+        }
+
+        /// <summary>
+        /// Replaces or adds the account's score of the same level, one for its game and one for its
+        /// watched scene, as the game keeps them.
+        /// </summary>
+        private static void AddScore(Account user, JsonObject score)
+        {
+            JsonNode old = user.Scores.FirstOrDefault(s => (int)s["level"] == (int)score["level"] && Watched(s) == Watched(score));
+            user.Scores.Remove(old);
+            user.Scores.Add(score);
+        }
+
+        private static bool Watched(JsonNode score)
+        {
+            return score["game_data"].ToString().StartsWith("WATCHED-");
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
 
@@ -205,13 +206,14 @@ namespace UnityEngine
     /// <summary>
     /// Unity's rules on System.Text.Json: public fields only, never properties; a type without a
     /// parameterless constructor is made without running one; missing keys keep their defaults and
-    /// unknown keys are ignored.
+    /// unknown keys are ignored. Text is written as it is, not as \u escapes.
     /// </summary>
     public static class JsonUtility
     {
         private static readonly JsonSerializerOptions Options = new JsonSerializerOptions()
         {
             IncludeFields = true,
+            Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
             TypeInfoResolver = new DefaultJsonTypeInfoResolver() { Modifiers = { FieldsOnly } }
         };
 

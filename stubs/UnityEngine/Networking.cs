@@ -8,7 +8,7 @@ using System.Text;
 
 namespace UnityEngine.Experimental.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient Client = new HttpClient() { Timeout = TimeSpan.FromSeconds(30) };
         private readonly string url;
@@ -84,11 +84,27 @@ namespace UnityEngine.Experimental.Networking
             }
             return new AsyncOperation() { isDone = true };
         }
+
+        /// <summary>
+        /// Releases the request's body with its upload handler.
+        /// </summary>
+        public void Dispose()
+        {
+            if (uploadHandler != null)
+            {
+                uploadHandler.Dispose();
+            }
+        }
     }
 
-    public class UploadHandler
+    public class UploadHandler : IDisposable
     {
         public byte[] data { get; protected set; }
+
+        public void Dispose()
+        {
+            data = null;
+        }
     }
 
     public class UploadHandlerRaw : UploadHandler

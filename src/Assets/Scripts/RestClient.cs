@@ -254,7 +254,8 @@ namespace Assets.Scripts
             // matching the Content-Type above. A body of 0 or 1 characters is not attached.
             if (json.Length > 1)
             {
-                byte[] pData = Encoding.ASCII.GetBytes(json.ToCharArray());
+                byte[] pData = Encoding.UTF8.GetBytes(json.ToCharArray());
+                request.uploadHandler.Dispose();
                 request.uploadHandler = new UploadHandlerRaw(pData);
             }
             // The coroutine resumes only when the request has finished.
@@ -306,6 +307,10 @@ namespace Assets.Scripts
                 // Exception errors carry only this status, with no message or code.
                 error.status = "EXCEPTION";
                 errorCallback(false, error);
+            }
+            finally
+            {
+                request.Dispose();
             }
         }
     }

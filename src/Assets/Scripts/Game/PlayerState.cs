@@ -119,8 +119,7 @@ namespace Assets.Scripts.Game
             }
             catch (Exception e)
             {
-                // Only the exception source is logged; the message is not.
-                Debug.LogError("Player state save exception:" + e.Source);
+                Debug.LogError("Player state save exception:" + e.Source + " " + e.Message);
             }
         }
 
@@ -197,9 +196,17 @@ namespace Assets.Scripts.Game
         /// <returns>points</returns>
         public int SetLevelState(int level, string game_data, float seconds, int points)
         {
-            // Adds a new entry every time, so replaying a level adds another entry and its points
-            // are counted again.
-            levelsState.Add(new PlayerLevelState(level, game_data, seconds, points));
+            // A level keeps one entry for its game and one for its watched scene; playing either
+            // again replaces that entry's state, so its points are counted once.
+            PlayerLevelState state = levelsState.Find(item => item.Level == level && item.GameData.StartsWith("WATCHED-") == game_data.StartsWith("WATCHED-"));
+            if (state == null)
+            {
+                levelsState.Add(new PlayerLevelState(level, game_data, seconds, points));
+            }
+            else
+            {
+                state.SetState(game_data, seconds, points);
+            }
             return this.CalculatePoints();
         }
 
