@@ -55,7 +55,7 @@ public class GameManager : MonoBehaviour
     {        
         // Sprite names must exist in this sheet; First() throws if one is missing, which stops
         // Start.
-        Sprites = Resources.LoadAll<Sprite>("Sprites/UI/sprites");;
+        Sprites = Resources.LoadAll<Sprite>("Sprites/UI/sprites");
         LoggedIn = Sprites.Where(a => a.name == "btn_user_loggedin").First();
         LoggedOut = Sprites.Where(a => a.name == "btn_user_loggedout").First();
         MusicOn = Sprites.Where(a => a.name == "music_on").First();
@@ -127,7 +127,7 @@ public class GameManager : MonoBehaviour
         }
         // Shows the points total right away; for logged-in players it is recalculated again when
         // the sync answer arrives.
-        GameObject expObj = GameObject.FindGameObjectWithTag("exp_text").gameObject;
+        GameObject expObj = GameObject.FindGameObjectWithTag("exp_text");
         expObj.GetComponent<Text>().text =  playerState.CalculatePoints().ToString();
 
         // All modal canvases start hidden regardless of their state in the scene.
@@ -289,7 +289,7 @@ public class GameManager : MonoBehaviour
                             // The ranking list component is looked up on each answer; the status
                             // text stays visible as the message when there are no scores or no
                             // component.
-                            RangList = guiManager.GetRangCanvas().gameObject.GetComponent<RangListManager>();
+                            RangList = guiManager.GetRangCanvas().GetComponent<RangListManager>();
                             if (RangList != null)
                             {
                                 // rang list preloaded.
@@ -578,10 +578,10 @@ public class GameManager : MonoBehaviour
             if (AuthManager.LoggedIn()) {
                 // The player button sprite is set every frame so it follows login state changes
                 // from any callback.
-                GetPlayerButton().gameObject.GetComponent<Image>().sprite = LoggedIn;                        
+                GetPlayerButton().GetComponent<Image>().sprite = LoggedIn;                        
             } else
             {
-                GetPlayerButton().gameObject.GetComponent<Image>().sprite = LoggedOut;
+                GetPlayerButton().GetComponent<Image>().sprite = LoggedOut;
             }
         }
 
@@ -626,7 +626,7 @@ public class GameManager : MonoBehaviour
         {
             return PlayerButton;
         }
-        PlayerButton = GameObject.FindGameObjectWithTag("user_button"); ;
+        PlayerButton = GameObject.FindGameObjectWithTag("user_button");
         return PlayerButton;
     }
 

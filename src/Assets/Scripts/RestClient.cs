@@ -254,7 +254,7 @@ namespace Assets.Scripts
             // matching the Content-Type above. A body of 0 or 1 characters is not attached.
             if (json.Length > 1)
             {
-                byte[] pData = Encoding.UTF8.GetBytes(json.ToCharArray());
+                byte[] pData = Encoding.UTF8.GetBytes(json);
                 request.uploadHandler.Dispose();
                 request.uploadHandler = new UploadHandlerRaw(pData);
             }

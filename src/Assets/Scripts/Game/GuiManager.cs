@@ -152,7 +152,7 @@ namespace Assets.Scripts.Game
         /// </summary>
         public void SetSandWatchFillPercentage(float percentage)
         {
-            var variable = GetSandWatchFill().GetComponent<Image>().fillAmount = percentage;
+            GetSandWatchFill().GetComponent<Image>().fillAmount = percentage;
         }
 
         public GameObject GetRangCanvas()
@@ -392,7 +392,7 @@ namespace Assets.Scripts.Game
         public void SetMusicButtonSprite(Sprite sprite)
         {
             var musicButton = GetMusicButton();
-            musicButton.gameObject.GetComponent<Image>().sprite = sprite;
+            musicButton.GetComponent<Image>().sprite = sprite;
         }
 
         /// <summary>

@@ -127,13 +127,7 @@ namespace Assets.Scripts.Game
         {
             //We'll set the whole path here
             string fileName = "playerData.dat";
-            string path = String.Empty;
-            path = Application.persistentDataPath + Path.DirectorySeparatorChar + fileName;
-
-
-            return path;
-
-
+            return Application.persistentDataPath + Path.DirectorySeparatorChar + fileName;
         }
 
 
