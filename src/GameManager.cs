@@ -27,7 +27,7 @@ public class GameManager : MonoBehaviour
     // Game
     private string solvedTextPlaceholder;
     private Text solvedText;
-    private Text levelFinishedObject;
+    private Text levelFinishedTitle;
     private string levelFinishedText;
     public RangListManager RangList;
 
@@ -86,8 +86,8 @@ public class GameManager : MonoBehaviour
         // level ends or opens.
         solvedTextPlaceholder = solvedText.text;
 
-        levelFinishedObject = guiManager.GetLevelFinished().transform.Find("Panel/TextTitle").gameObject.GetComponent<Text>();
-        levelFinishedText = levelFinishedObject.text;
+        levelFinishedTitle = guiManager.GetLevelFinished().transform.Find("Panel/TextTitle").gameObject.GetComponent<Text>();
+        levelFinishedText = levelFinishedTitle.text;
 
         activeLevelText = guiManager.GetLevelActiveLayer().transform.Find("LevelText").gameObject.GetComponent<Text>();
         if (activeLevelText != null)
@@ -676,7 +676,7 @@ public class GameManager : MonoBehaviour
         // Pauses the puzzle so the finished panel can't be played under; Next Level unpauses it.
         bibleMemory.memoryPuzzle.Pause();
         guiManager.SwitchLevelFinished(true);
-        levelFinishedObject.text = string.Format(levelFinishedText, levelManager.ActiveLevel);
+        levelFinishedTitle.text = string.Format(levelFinishedText, levelManager.ActiveLevel);
         int score = levelManager.CalculatePoints(levelManager.GetActiveLevel(), args);
         solvedText.text = string.Format(solvedTextPlaceholder, args.Moves, args.Seconds, score);
         SaveLevelScore(levelManager.ActiveLevel, args, score);
@@ -716,20 +716,20 @@ public class GameManager : MonoBehaviour
     private void CalculateSandWatchTime()
     {
         Level activeLevel = levelManager.GetActiveLevel();
-        int totalPuzzleNumber = activeLevel.Rows * activeLevel.Cols;
-        float turtleActivity = 2.5f;
+        int cardCount = activeLevel.Rows * activeLevel.Cols;
+        float secondsPerCard = 2.5f;
         // Larger boards get more seconds per card; 40 cards exactly still uses 3.2, only above 40
         // uses 4.
-        if (totalPuzzleNumber > 40)
+        if (cardCount > 40)
         {
-            turtleActivity = 4f;
-        } else if (totalPuzzleNumber >= 30)
+            secondsPerCard = 4f;
+        } else if (cardCount >= 30)
         {
-            turtleActivity = 3.2f;
+            secondsPerCard = 3.2f;
         }
         // Time budget scales with card count: 4x5=20 cards at 2.5 gives 50 seconds, 5x6=30 at 3.2
         // gives 96, 6x8=48 at 4 gives 192.
-        timeAvailable = totalPuzzleNumber * turtleActivity; 
+        timeAvailable = cardCount * secondsPerCard; 
         timeCurrent = timeAvailable;
     }
 
